@@ -5,7 +5,7 @@ using Zalritor.Interface;
 
 using Photon;
 
-public class WorldspaceOnStart : MonoBehaviour {
+public class WorldspaceOnStart : UnityEngine.MonoBehaviour {
 	void Start(){
 		// Detaching keeps the world position, then the component removes itself since it is only
 		// needed once.

@@ -6,7 +6,7 @@ using Zalritor.Interface;
 using Photon;
 
 namespace Zalritor{
-	public class WallReverse : MonoBehaviour {
+	public class WallReverse : UnityEngine.MonoBehaviour {
 		public Transform pointAt;
 
 		void OnTriggerEnter(Collider col){

@@ -608,7 +608,6 @@ public class phpLogin : MonoBehaviour
 					// After an IP account is created, logging in again picks up its saved data.
 					case "createdIPAccount":
 						guiMode = "login";
-						isGuest = false;
 						www.Dispose();
 						StartCoroutine(Login());
 						yield break;

@@ -1,0 +1,3 @@
+// Namespaces that files import and that hold nothing they use.
+namespace viva { }
+namespace Zalritor.Interface { }

@@ -1,0 +1,46 @@
+using System;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.CompilerServices;
+using GameServer;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Zalritor.Tests
+{
+	/// <summary>Each test starts in an empty world with the game's statics as at start-up, and fails if a script threw.</summary>
+	public abstract class World : IDisposable
+	{
+		Server server;
+
+		static readonly (FieldInfo field, object value)[] statics = typeof(Game).Assembly.GetTypes()
+			.Where(t => !t.IsGenericTypeDefinition && !t.IsDefined(typeof(CompilerGeneratedAttribute)))
+			.SelectMany(t => { RuntimeHelpers.RunClassConstructor(t.TypeHandle); return t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic); })
+			.Where(f => !f.IsLiteral && !f.IsInitOnly).Select(f => (f, f.GetValue(null))).ToArray();
+
+		protected World()
+		{
+			Loop.Reset();
+			foreach (var (field, value) in statics) field.SetValue(null, value);
+			GameData.s = new GameData();
+			PhotonNetwork.Disconnect();
+			Poki.s.finishedRound = Poki.s.hasShownLogginAd = false;
+			Poki.s.adsRequested = 0;
+		}
+
+		protected Server startServer()
+		{
+			server = new Server();
+			GameData.s.settings.host = server.url;
+			return server;
+		}
+
+		public virtual void Dispose()
+		{
+			server?.Dispose();
+			Assert.Empty(Loop.errors);
+		}
+	}
+}
