@@ -30,6 +30,19 @@ namespace Zalritor.Tests
 			Poki.s.adsRequested = 0;
 		}
 
+		protected static T add<T>(string name = "obj") where T : Component => new GameObject(name).AddComponent<T>();
+
+		protected static Camera mainCamera(Vector3 position = default)
+		{
+			var cam = add<Camera>("Main Camera");
+			cam.tag = "MainCamera";
+			cam.transform.position = position;
+			return cam;
+		}
+
+		protected static void near(Vector3 expected, Vector3 actual, float tolerance = 1e-3f) =>
+			Assert.True((expected - actual).magnitude <= tolerance, $"expected {expected}, got {actual}");
+
 		protected Server startServer()
 		{
 			server = new Server();
