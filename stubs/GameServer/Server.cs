@@ -69,7 +69,7 @@ namespace GameServer
 			Account find(string login) => accounts.TryGetValue(login, out var a) ? a : null;
 			switch (script)
 			{
-				case "getPhotonAppIDregion.php": return appId + "~" + region;
+				case "getPhotonAppIDregion.php": return string.IsNullOrEmpty(appId) ? "noPhotonAppID" : appId + "~" + region;
 				case "playerLogin.php": return login(get("formLogin"), get("formPassword"), get("formNickname"), get("guiMode"), ip);
 				case "getRank.php":
 					var ranked = find(get("loginName"));
