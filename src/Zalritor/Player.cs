@@ -41,8 +41,8 @@ namespace Zalritor {
 				g.client = this;
 				netPlayer = gameObject.AddComponent<NetPlayer>();
 				g.cam = curEntity.carCam;
-				assignLevel(phpLogin.xp);
 			}
+			assignLevel(isClient ? phpLogin.xp : 0);
 			foreach (mgGun gun in GetComponentsInChildren<mgGun>()) gun.init();
 		}//init
 

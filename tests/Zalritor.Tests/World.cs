@@ -50,6 +50,20 @@ namespace Zalritor.Tests
 			return server;
 		}
 
+		protected static Player client => Game.s.client;
+
+		/// <summary>A map scene as the example builds it, before its first frame; bots spawn without delay.</summary>
+		protected BotManager map(int bots = 1, bool soccer = false, bool single = true)
+		{
+			startServer();
+			GameData.s.settings.isSoccarGame = soccer;
+			Play.Scenes.build("Arena");
+			Game.isSinglePlayer = single;
+			BotManager.s.totalBots = bots;
+			BotManager.s.botSpawnDelay = 0;
+			return BotManager.s;
+		}
+
 		public virtual void Dispose()
 		{
 			server?.Dispose();
