@@ -148,5 +148,78 @@ namespace Zalritor.Tests
 			Assert.False(s.alive);
 			Assert.True(GameObject.Find("Splash(Clone)").transform.position.y < -0.5f);
 		}
+
+		[Fact]
+		public void Each_shot_costs_turbo_recoils_the_car_flashes_the_team_muzzle_ejects_a_shell_and_waits_out_the_recharge()
+		{
+			map(0);
+			Loop.Run(0.3f);
+			var gun = client.GetComponentInChildren<mgGun>();
+			var w = gun.weapons[0];
+			w.MuzzleColors = new[] { Scenes.prefab("BlueMuzzle"), Scenes.prefab("RedMuzzle") };
+			w.shellObj = Scenes.prefab("Shell", typeof(Rigidbody));
+			w.gunSounds = new[] { new AudioClip() };
+			w.recoilForceMag = 1000;
+			client.curEntity.gunRechargeUpgrade = 10;
+			Loop.Frame();
+			void fire() { gun.aimPos = gun.firePoint.position + client.tf.forward * 50; gun.shoot(client.tf.forward); }
+			fire();
+			Assert.Equal(99, client.drivingCar.turboJuice);
+			near(-client.tf.forward, client.curEntity.rb.velocity);
+			Assert.Same(gun.firePoint, GameObject.Find("RedMuzzle(Clone)").transform.parent);
+			Assert.True(GameObject.Find("Shell(Clone)"));
+			Assert.Single(w.GetComponent<AudioSource>().played);
+			Loop.Run(0.06f);
+			fire();
+			Assert.Equal(99, client.drivingCar.turboJuice);
+			Loop.Run(0.06f);
+			fire();
+			Assert.Equal(98, client.drivingCar.turboJuice);
+		}
+
+		[Fact]
+		public void Shots_chip_buildings_break_asteroids_set_off_armed_mines_and_leave_impact_holes()
+		{
+			var bm = map(0);
+			Loop.Frame();
+			GameObject target(string tag, float x, System.Type type)
+			{
+				var g = new GameObject(tag, type) { tag = tag };
+				g.AddComponent<BoxCollider>();
+				g.transform.position = new Vector3(x, 0, -70);
+				var s = shot(client, new Vector3(x, 0, -97), Quaternion.identity);
+				s.impactObjects = new[] { "Concrete", "Asteroid", "Metal" }.Select(n => Scenes.prefab(n)).ToList();
+				return g;
+			}
+			var building = target("Concrete", 0, typeof(Building)).GetComponent<Building>();
+			var asteroid = target("Asteroid", 10, typeof(Asteroid)).GetComponent<Asteroid>();
+			var mine = target("Metal", -10, typeof(ExplosiveMine)).GetComponent<ExplosiveMine>();
+			mine.timeAlive = 3;
+			Loop.Run(0.3f);
+			Assert.Equal((9f, 16f), (building.health, asteroid.health));
+			Assert.False(mine);
+			Assert.Equal(-70.52f, GameObject.Find("Concrete(Clone)").transform.position.z, 3);
+		}
+
+		[Fact]
+		public void A_shot_hurts_a_soldier_only_through_a_hitbox()
+		{
+			var bm = map(0);
+			Loop.Frame();
+			var soldier = bm.spawnBot(1, "blue");
+			soldier.soldier = soldier.gameObject.AddComponent<mgSoldier>();
+			soldier.curEntity.botBrain.keepDist = 1000;
+			soldier.secsSinceKilled = 10;
+			var head = Scenes.add<HitBox>(soldier.gameObject, "Head");
+			head.gameObject.AddComponent<BoxCollider>();
+			head.dmgCoef = 2;
+			foreach (float x in new[] { 1.2f, 0 })
+			{
+				var s = shot(client, new Vector3(x, 0, 60), Quaternion.identity);
+				s.explodeDistThresh = s.areaDmgDist = 0;
+			}
+			Loop.Run(0.5f);
+			Assert.Equal(92, soldier.curEntity.health);
+		}
 	}
 }
