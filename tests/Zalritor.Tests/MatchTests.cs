@@ -172,9 +172,10 @@ namespace Zalritor.Tests
 		}
 
 		[Fact]
-		public void The_HUD_starts_with_the_version_layout_clock_and_fps_and_the_fullscreen_button()
+		public void The_HUD_shows_the_version_layout_fps_fullscreen_button_and_the_clock_to_the_end_of_the_round()
 		{
 			map(0);
+			GameManager.s.roundSecs = 60;
 			CanvasGame.s.txtFlagsRed.transform.position = new Vector3(10, 0, 0);
 			Loop.Frame();
 			var hud = CanvasGame.s;
@@ -184,13 +185,15 @@ namespace Zalritor.Tests
 			Assert.True(GameObject.Find("Instructions").activeSelf);
 			Loop.Run(4.1f);
 			Assert.Equal("50", hud.tFPS.text);
-			Assert.Equal("4:58", hud.txtClock.text);
+			Assert.Equal("0:58", hud.txtClock.text);
 			hud.bFullscreen.onClick.Invoke();
 			Assert.True(Screen.fullScreen);
 			Assert.False(hud.bFullscreen.gameObject.activeSelf);
 			Screen.fullScreen = false;
 			Loop.Run(1);
 			Assert.True(hud.bFullscreen.gameObject.activeSelf);
+			Loop.Run(58.5f);
+			Assert.Equal(("0:00", GameState.Results, true), (hud.txtClock.text, Game.s.gameState, Poki.s.finishedRound));
 		}
 
 		[Fact]

@@ -599,7 +599,7 @@ namespace Zalritor.Tests
 			var button = add<Button>();
 			var text = add<Text>();
 			text.transform.SetParent(button.transform);
-			text.color = Color.red;
+			text.color = new Color(1, 0, 0);
 			var hover = button.gameObject.AddComponent<ButtonHover>();
 			Loop.Frame();
 			hover.OnPointerEnter(null);
@@ -607,7 +607,7 @@ namespace Zalritor.Tests
 			Assert.Equal(Color.white, text.color);
 			hover.OnPointerClick(null);
 			Assert.Null(Cursor.texture);
-			Assert.Equal(Color.red, text.color);
+			Assert.Equal(new Color(1, 0, 0), text.color);
 			button.interactable = false;
 			hover.OnPointerEnter(null);
 			Assert.Null(Cursor.texture);
