@@ -99,9 +99,7 @@ namespace UnityEngine
 			if (m == null) return null;
 			try
 			{
-				var r = m.Invoke(c, m.GetParameters().Length == 0 ? null : args);
-				if (r is IEnumerator e && c is MonoBehaviour mb && name == "Start") mb.StartCoroutine(e);
-				return r;
+				return m.Invoke(c, m.GetParameters().Length == 0 ? null : args);
 			}
 			catch (TargetInvocationException e)
 			{
@@ -143,26 +141,28 @@ namespace UnityEngine
 			c.done = true;
 		}
 
+		internal static void disable(Behaviour b)
+		{
+			send(b, "OnDisable");
+			(b as MonoBehaviour)?.StopAllCoroutines();
+		}
+
 		internal static void destroy(Object obj)
 		{
 			if (obj.destroyed) return;
 			if (obj is GameObject go)
 			{
 				if (go.activeInHierarchy) go.becameInactive();
-				foreach (var t in go.transform.children.ToArray()) destroy(t.gameObject);
-				foreach (var c in go.components.ToArray()) if (c.awoken && c is Behaviour) send(c, "OnDestroy");
-				foreach (var c in go.components) c.destroyed = true;
-				go.transform._parent?.children.Remove(go.transform);
+				// Destroyed counts as inactive, so its children and components get no second OnDisable.
 				go.destroyed = true;
+				foreach (var t in go.transform.children.ToArray()) destroy(t.gameObject);
+				foreach (var c in go.components.ToArray()) destroy(c);
+				go.transform._parent?.children.Remove(go.transform);
 				GameObject.all.Remove(go);
 			}
 			else if (obj is Component c && !(c is Transform))
 			{
-				if (c is Behaviour b && b.awoken && b.enabled && b.gameObject.activeInHierarchy)
-				{
-					send(b, "OnDisable");
-					(b as MonoBehaviour)?.StopAllCoroutines();
-				}
+				if (c is Behaviour b && b.awoken && b.enabled && b.gameObject.activeInHierarchy) disable(b);
 				if (c.awoken && c is Behaviour) send(c, "OnDestroy");
 				c.destroyed = true;
 				c.gameObject.components.Remove(c);
@@ -307,7 +307,6 @@ namespace UnityEngine
 	public class AsyncOperation : YieldInstruction
 	{
 		internal System.Threading.Tasks.Task task;
-		public bool isDone => task.IsCompleted;
 		/// <summary>A frame that waits on a request gives it up to a frame's length to finish.</summary>
 		internal bool wait() => task.Wait(TimeSpan.FromSeconds(Time.deltaTime));
 	}

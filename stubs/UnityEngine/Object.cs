@@ -160,7 +160,7 @@ namespace UnityEngine
 		internal void becameInactive()
 		{
 			foreach (var c in components.ToArray())
-				if (c is Behaviour b && b.awoken && b.enabled) { Loop.send(b, "OnDisable"); (b as MonoBehaviour)?.StopAllCoroutines(); }
+				if (c is Behaviour b && b.awoken && b.enabled) Loop.disable(b);
 			foreach (var t in transform.children.ToArray()) if (t.gameObject._active) t.gameObject.becameInactive();
 		}
 
