@@ -3,6 +3,5 @@ using UnityEngine;
 namespace Zalritor {
 	/// <summary>A team's flag in capture the flag.</summary>
 	public class Flag : MonoBehaviour {
-		public TeamName team;
 	}//Flag
 }//Zalritor

@@ -9,7 +9,7 @@ using UnityEngine;
 
 public enum CloudRegionCode { eu, us, asia, jp, au, usw, sa, cae, kr }
 public enum ConnectionState { Disconnected, Connecting, Connected, Disconnecting, InitializingApplication }
-public enum PhotonTargets { All, Others, MasterClient }
+public enum PhotonTargets { Others }
 
 public class ServerSettings
 {

@@ -181,7 +181,7 @@ namespace UnityEngine
 		public static int frameCount { get; internal set; }
 	}
 
-	public enum KeyCode { None, Return, C, S, W, LeftShift, Mouse0, Mouse1, Mouse2 }
+	public enum KeyCode { None, Return, C, S, W, LeftShift, Mouse0, Mouse1 }
 
 	public static class Input
 	{
@@ -232,8 +232,8 @@ namespace UnityEngine
 		static Screen() { reset(); }
 	}
 
-	public enum CursorLockMode { None, Locked, Confined }
-	public enum CursorMode { Auto, ForceSoftware }
+	public enum CursorLockMode { None, Locked }
+	public enum CursorMode { Auto }
 
 	public static class Cursor
 	{
@@ -319,7 +319,7 @@ namespace UnityEngine.SceneManagement
 		public string name { get; internal set; }
 	}
 
-	public enum LoadSceneMode { Single, Additive }
+	public enum LoadSceneMode { Single }
 
 	public static class SceneManager
 	{

@@ -184,7 +184,7 @@ namespace UnityEngine
 			if (activeInHierarchy)
 			{
 				c.awake();
-				if (c is Behaviour b && b.enabled) Loop.send(b, "OnEnable");
+				if (c is Behaviour b && b.enabled && activeInHierarchy) Loop.send(b, "OnEnable");
 			}
 			return c;
 		}

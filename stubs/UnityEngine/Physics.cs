@@ -7,8 +7,8 @@ using System.Linq;
 
 namespace UnityEngine
 {
-	public enum ForceMode { Force, Acceleration, Impulse, VelocityChange }
-	public enum QueryTriggerInteraction { UseGlobal, Ignore, Collide }
+	public enum ForceMode { Force, Acceleration, Impulse }
+	public enum QueryTriggerInteraction { UseGlobal, Ignore }
 	[Flags]
 	public enum RigidbodyConstraints
 	{
@@ -205,9 +205,6 @@ namespace UnityEngine
 		{
 			if (ignore) ignored.Add((collider1, collider2)); else ignored.Remove((collider1, collider2));
 		}
-
-		public static bool GetIgnoreCollision(Collider collider1, Collider collider2) =>
-			ignored.Contains((collider1, collider2)) || ignored.Contains((collider2, collider1));
 
 		internal static void step()
 		{

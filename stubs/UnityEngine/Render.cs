@@ -155,7 +155,7 @@ namespace UnityEngine
 		public float length = 1;
 	}
 
-	public enum AudioRolloffMode { Logarithmic, Linear, Custom }
+	public enum AudioRolloffMode { Logarithmic }
 
 	public class AudioSource : Behaviour
 	{

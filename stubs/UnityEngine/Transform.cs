@@ -65,7 +65,7 @@ namespace UnityEngine
 			{
 				position = wp;
 				rotation = wr;
-				if (p) ls = Vector3.Scale(ws, inverse(p.lossyScale));
+				ls = p ? Vector3.Scale(ws, inverse(p.lossyScale)) : ws;
 			}
 			gameObject.changed(was);
 		}
@@ -83,7 +83,7 @@ namespace UnityEngine
 		public Vector3 TransformDirection(Vector3 d) => rotation * d;
 		public Vector3 TransformVector(Vector3 v) => localToWorldMatrix.MultiplyVector(v);
 
-		public void LookAt(Transform target) => LookAt(target.position);
+		public void LookAt(Transform target) { if (target) LookAt(target.position); }
 		public void LookAt(Vector3 worldPosition) => LookAt(worldPosition, Vector3.up);
 		public void LookAt(Vector3 worldPosition, Vector3 worldUp)
 		{

@@ -382,11 +382,13 @@ namespace Zalritor.Tests
 		{
 			var parent = new GameObject("parent").transform;
 			parent.position = new Vector3(0, 0, 5);
+			parent.localScale = Vector3.one * 2;
 			var w = add<WorldspaceOnStart>();
 			w.transform.SetParent(parent, false);
 			Loop.Frame();
 			Assert.Null(w.transform.parent);
 			near(new Vector3(0, 0, 5), w.transform.position);
+			near(Vector3.one * 2, w.transform.lossyScale);
 			Assert.Null(w.GetComponent<WorldspaceOnStart>());
 		}
 
