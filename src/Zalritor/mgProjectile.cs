@@ -431,8 +431,11 @@ namespace Zalritor
 						{
 							returnBool = true;
 							
-							p.drivingCar.assignRecentHitInfo(tf.position - pentity.tf.position, velocity);
-							dmg *= p.drivingCar.armorCoef;
+							if (p.isInCar)
+							{
+								p.drivingCar.assignRecentHitInfo(tf.position - pentity.tf.position, velocity);
+								dmg *= p.drivingCar.armorCoef;
+							}
 						}
 
 						bool localPlayer = false;

@@ -108,13 +108,19 @@ namespace Zalritor.Tests
 		}
 
 		[Fact]
-		public void A_blast_hurts_enemies_more_the_closer_they_are_and_records_the_hit()
+		public void A_blast_hurts_enemies_in_cars_or_on_foot_more_the_closer_they_are_and_records_a_cars_hit()
 		{
 			var bm = map(0);
 			Loop.Frame();
+			var soldierPrefab = Scenes.prefab("Soldier", typeof(Rigidbody), typeof(BoxCollider), typeof(PlayerEntity), typeof(BotBrain), typeof(mgSoldier));
+			Scenes.child(soldierPrefab, "NametagPos");
+			GameData.s.settings.carPrefabs[2] = soldierPrefab;
+			var soldier = bm.spawnBot(3, "blue");
 			var bot = bm.spawnBot(1, "blue");
+			soldier.tf.position = bot.tf.position + Vector3.right * 9;
 			shot(client, bot.tf.position + Vector3.right * 5, Quaternion.identity).explode();
 			Assert.Equal(84, bot.curEntity.health, 3);
+			Assert.Equal(80, soldier.curEntity.health, 3);
 			Assert.Equal(new Vector3(0, 0, 1) * 200, bot.drivingCar.recentHitInfo.velocity);
 			shot(client, bot.tf.position + Vector3.right * 10, Quaternion.identity).explode();
 			Assert.Equal(84, bot.curEntity.health, 3);
