@@ -12,6 +12,29 @@ namespace Zalritor {
 			s = this;
 		}//Awake
 
+		void OnEnable () {
+			NetworkStatus.onStatusChange += statusChanged;
+		}//OnEnable
+
+		void OnDisable () {
+			NetworkStatus.onStatusChange -= statusChanged;
+		}//OnDisable
+
+		/// <summary>A Splash that opens while the player is logged in (back from the Garage) starts in the lobby.</summary>
+		void Start () {
+			if (phpLogin.logged) statusChanged(NetStatus.LoggedIn);
+		}//Start
+
+		/// <summary>Logged in shows the lobby with the player's texts; anything else is the logged-out view.</summary>
+		void statusChanged (NetStatus status) {
+			if (status != NetStatus.LoggedIn) {
+				init();
+				return;
+			}
+			updateUI();
+			showLobby();
+		}//statusChanged
+
 		public void showdbTxt (string msg) {
 			txtDebug.text = msg;
 		}//showdbTxt

@@ -625,10 +625,12 @@ public class phpLogin : MonoBehaviour
 						lockForms = true;
 						yield return new WaitForSeconds(1);
 
+						Game.login = formLogin;
 						logged = true;
 						isGuest = false;
 						updateXPstats();
 						StartCoroutine(savePlayerCountryCode());
+						mgChat.s.startAddLobbyPlayer();
 						break;
 
 					case "accountAlreadyExists":

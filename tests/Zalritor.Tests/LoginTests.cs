@@ -130,6 +130,24 @@ namespace Zalritor.Tests
 			Assert.Equal("Welcome To Team Battle!", info);
 			Assert.Equal("Ace", server.accounts["rookie"].nickname);
 			Assert.Equal("rookie", PlayerPrefs.GetString("savedLogin"));
+			Assert.Equal("rookie", Game.login);
+			Assert.True(Loop.RunUntil(() => server.lobby.Contains("Ace"), 1));
+			Assert.True(SplashUI.s.lobbyPanel.activeSelf);
+			Assert.Equal(("Ace", "Level 1"), (SplashUI.s.txtNickname.text, SplashUI.s.txtLevel.text));
+		}
+
+		[Fact]
+		public void Back_from_the_garage_a_logged_in_player_is_in_the_lobby()
+		{
+			splash();
+			account("pilot", "secret", "Ace", 450);
+			login("pilot", "secret");
+			SceneManager.LoadScene("Garage");
+			Loop.Frame();
+			GarageUI.s.exitToLobby();
+			Loop.Run(0.5f);
+			Assert.True(SplashUI.s.lobbyPanel.activeSelf);
+			Assert.Equal(("Ace", "Level 3"), (SplashUI.s.txtNickname.text, SplashUI.s.txtLevel.text));
 		}
 
 		[Fact]
