@@ -59,6 +59,16 @@ namespace Zalritor {
 			if (secsLeft <= 0) g.startGameState(GameState.Results);
 		}//Update
 
+		/// <summary>Another player in the room replaces the bots.</summary>
+		void OnPhotonPlayerConnected (PhotonPlayer other) {
+			BotManager.s.otherPlayerJoinedRoom();
+		}//OnPhotonPlayerConnected
+
+		/// <summary>Once the client is alone in the room again, the bots come back.</summary>
+		void OnPhotonPlayerDisconnected (PhotonPlayer other) {
+			if (PhotonNetwork.room.PlayerCount == 1) BotManager.s.allPlayersLeftRoom();
+		}//OnPhotonPlayerDisconnected
+
 		public void setMyRoomProp (string key, object value) {
 			if (PhotonNetwork.room != null) PhotonNetwork.room.SetCustomProperties(new PhotonHashtable { { key, value } });
 		}//setMyRoomProp

@@ -1,6 +1,7 @@
 // Stand-in for Photon PUN (a networking library) and its cloud game server: there are no other
-// clients. Connecting succeeds a couple of frames after ConnectUsingSettings; a room, once
-// created, holds this client alone, and an RPC reaches this client when its targets include it.
+// real clients. Connecting succeeds a couple of frames after ConnectUsingSettings; a room, once
+// created, holds this client until the host has another client join, and an RPC reaches this
+// client when its targets include it.
 using System.Collections.Generic;
 using System.Linq;
 using ExitGames.Client.Photon;
@@ -10,6 +11,8 @@ using UnityEngine;
 public enum CloudRegionCode { eu, us, asia, jp, au, usw, sa, cae, kr }
 public enum ConnectionState { Disconnected, Connecting, Connected, Disconnecting, InitializingApplication }
 public enum PhotonTargets { Others }
+
+public class PhotonPlayer { }
 
 public class ServerSettings
 {
@@ -58,6 +61,28 @@ public static class PhotonNetwork
 		if (!connected) return false;
 		room = new Room();
 		return true;
+	}
+
+	/// <summary>Host side: another client joins the room; the scene's scripts get OnPhotonPlayerConnected.</summary>
+	public static PhotonPlayer OtherClientJoins()
+	{
+		var player = new PhotonPlayer();
+		room.PlayerCount++;
+		sendToScene("OnPhotonPlayerConnected", player);
+		return player;
+	}
+
+	/// <summary>Host side: that client leaves the room; the scene's scripts get OnPhotonPlayerDisconnected.</summary>
+	public static void OtherClientLeaves(PhotonPlayer player)
+	{
+		room.PlayerCount--;
+		sendToScene("OnPhotonPlayerDisconnected", player);
+	}
+
+	static void sendToScene(string message, PhotonPlayer player)
+	{
+		foreach (var go in Object.FindObjectsOfType(typeof(UnityEngine.MonoBehaviour)).Select(b => ((Component)b).gameObject).Distinct())
+			go.SendMessage(message, player);
 	}
 }
 

@@ -35,6 +35,7 @@ namespace UnityEngine
 		public static void DontDestroyOnLoad(Object obj) => ((obj as GameObject) ?? ((Component)obj).gameObject).transform.root.gameObject.keep = true;
 
 		public static Object FindObjectOfType(Type t) => GameObject.scene().SelectMany(g => g.components).FirstOrDefault(t.IsInstanceOfType);
+		public static Object[] FindObjectsOfType(Type t) => GameObject.scene().SelectMany(g => g.components).Where(t.IsInstanceOfType).ToArray();
 
 		public static T Instantiate<T>(T original) where T : Object => clone(original, null, null);
 		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => clone(original, position, rotation);

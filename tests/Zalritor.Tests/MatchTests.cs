@@ -65,25 +65,28 @@ namespace Zalritor.Tests
 		}
 
 		[Fact]
-		public void Bots_leave_when_another_player_joins_and_come_back_when_all_leave()
+		public void Bots_leave_when_another_player_joins_the_room_giving_the_client_the_ball_and_come_back_when_all_leave()
 		{
-			var bm = map(2);
-			Loop.Frame();
-			var first = bm.bots[0];
-			first.curEntity.flagAttached = true;
 			PhotonNetwork.ConnectUsingSettings("1.0");
 			Loop.Run(0.1f);
-			PhotonNetwork.CreateRoom(null);
-			bm.otherPlayerJoinedRoom();
-			bm.otherPlayerJoinedRoom();
+			var bm = map(3, soccer: true, single: false);
+			Loop.Frame();
+			Assert.Equal(0, PhotonNetwork.room.CustomProperties["SoccarBallToucher"]);
+			var first = bm.bots[0];
+			first.curEntity.flagAttached = true;
+			var other = PhotonNetwork.OtherClientJoins();
+			var third = PhotonNetwork.OtherClientJoins();
 			Loop.Frame();
 			Assert.Empty(bm.bots);
 			Assert.False(first);
 			Assert.Empty(Game.s.otherPlayers);
 			Assert.Equal(0, PhotonNetwork.room.CustomProperties["redFlagOwner"]);
 			Assert.Single(Loop.log, "destroyAllBots!");
-			bm.allPlayersLeftRoom();
-			Assert.Equal(new[] { "Bot 1", "Bot 2" }, bm.bots.Select(b => b.nickname));
+			Assert.Equal(client.photonID, PhotonNetwork.room.CustomProperties["SoccarBallToucher"]);
+			PhotonNetwork.OtherClientLeaves(other);
+			Assert.Empty(bm.bots);
+			PhotonNetwork.OtherClientLeaves(third);
+			Assert.Equal(new[] { "Bot 1", "Bot 2", "Bot 3" }, bm.bots.Select(b => b.nickname));
 		}
 
 		[Fact]
