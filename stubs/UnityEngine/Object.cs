@@ -150,12 +150,15 @@ namespace UnityEngine
 
 		internal void becameActive()
 		{
-			foreach (var c in components.ToArray())
-			{
-				c.awake();
-				if (c is Behaviour b && b.enabled && activeInHierarchy) Loop.send(b, "OnEnable");
-			}
+			foreach (var c in components.ToArray()) wake(c);
 			foreach (var t in transform.children.ToArray()) if (t.gameObject._active) t.gameObject.becameActive();
+		}
+
+		// Awake, then OnEnable unless Awake switched the object off, as Unity does.
+		void wake(Component c)
+		{
+			c.awake();
+			if (c is Behaviour b && b.enabled && activeInHierarchy) Loop.send(b, "OnEnable");
 		}
 
 		internal void becameInactive()
@@ -182,11 +185,7 @@ namespace UnityEngine
 			c.go = this;
 			serializerDefaults(c);
 			components.Add(c);
-			if (activeInHierarchy)
-			{
-				c.awake();
-				if (c is Behaviour b && b.enabled && activeInHierarchy) Loop.send(b, "OnEnable");
-			}
+			if (activeInHierarchy) wake(c);
 			return c;
 		}
 
