@@ -24,6 +24,7 @@ public class EnemyFinder : MonoBehaviour {
 		GameObject newClosestEnemy = closestEnemy;
 		for (int i = 0; i < enemies.Length; i++) {
 			GameObject go = enemies[i];
+			if (go == null) continue;
 			float sd = Vector3.SqrMagnitude(go.transform.position - pos);
 			if (sd < sqrDist) {
 				newClosestEnemy = go;

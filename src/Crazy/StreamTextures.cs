@@ -87,6 +87,7 @@ namespace Crazy {
 					} else {
 						print(cTextureIndex + " MISSING: " + url);
 					}
+					www.Dispose();
 				} else {
 					if (File.Exists(url)) {
 						imgData = File.ReadAllBytes(url);
@@ -102,7 +103,7 @@ namespace Crazy {
 					tex.LoadImage(imgData);
 
 					//do a quick check to be sure this texture hasn't already been added to the list, cause that means there are multiple coroutines running trying to do this at the same time
-					if (StreamData.s.textures.Contains(tex)) {
+					if (StreamData.s.textures.Exists(t => t.name == tex.name)) {
 						Debug.LogError("OOPS! somehow this texture has already been added: " + tex.name);
 					} else {
 						//add texture to singleton

@@ -73,13 +73,13 @@ namespace Zalritor
 
 		void OnDisable ()
 		{
-			wasDisabled = true;
+			wasDisabled = isActive;
 			destroyAllBots ();
 		}
 
 		void OnEnable ()
 		{
-			// Respawning happens only after a real disable, not on the first enable.
+			// Respawning happens only after a disable while bots were playing, not on the first enable.
 			if (wasDisabled) {
 				startSpawnBots ();
 			}

@@ -56,9 +56,9 @@ namespace Zalritor {
 			txtClock.text = string.Empty;
 			
 			// The listener is added on every init call, so a repeated init adds another listener.
-			if ( Game.fullscreenBtnEnabled && !Screen.fullScreen)
+			if ( Game.fullscreenBtnEnabled )
 				bFullscreen.onClick.AddListener(()=> { setFullScreen(); });
-			else bFullscreen.gameObject.SetActive(false);
+			if ( !Game.fullscreenBtnEnabled || Screen.fullScreen ) bFullscreen.gameObject.SetActive(false);
 			
 			// Team deathmatch has no flags, so the kill counters move into the flag counters'
 			// positions and the flag texts are hidden.

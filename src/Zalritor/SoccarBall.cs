@@ -334,7 +334,7 @@ public class SoccarBall : MonoBehaviour {
 					if (p == null) {
 						db.p("toucherPhotonID doesn't exist:"+toucherPhotonID);
 					}
-					else if (p.photonID != toucherPhotonID) {
+					else if (p != lastTouchedBy) {
 						assignToucher(p);
 					}
 				}

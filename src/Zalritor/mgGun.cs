@@ -84,6 +84,7 @@ namespace Zalritor
 			else
 			{
 				player = tf.root.GetComponent<mgSoldier>().player;
+				pentity = player.curEntity;
 				rb = tf.root.GetComponent<Rigidbody>();
 			}
 			
@@ -450,7 +451,7 @@ namespace Zalritor
 			{
 				if (player.isInCar && player.drivingCar.isTank)
 				{
-					aimPos = ray.GetPoint(tankAimForwardDist);
+					rotateTowardPos = aimPos = ray.GetPoint(tankAimForwardDist);
 					
 				}
 				else

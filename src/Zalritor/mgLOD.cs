@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Collections;
+using System.Collections.Generic;
 
 namespace Zalritor
 {
@@ -18,6 +19,8 @@ class mgLOD : MonoBehaviour
 	public float bias = 0.4f;
 
 	Transform[] hideModels;
+	// A hidden model's renderer has empty bounds, so each model keeps the size it had when last shown.
+	Dictionary<Transform, float> sizes = new Dictionary<Transform, float>();
 	Transform tf, camTf;
 
 	[HideInInspector]
@@ -63,9 +66,14 @@ class mgLOD : MonoBehaviour
 						break;
 					}
 					
+					// This object's own renderer stays on, or it would switch itself and this loop off.
+					if( t == tf ) continue;
+					if( t.gameObject.activeInHierarchy ) sizes[t] = t.GetComponent<Renderer>().bounds.extents.magnitude;
+					float size;
+					sizes.TryGetValue( t, out size );
 					// Threshold is minDist + extents * b, e.g. extents 2 with b 11.2 gives 35 +
 					// 22.4 = 57.4.
-					if( Vector3.Distance( t.position, camTf.position ) > minDist + t.GetComponent<Renderer>().bounds.extents.magnitude * b  )
+					if( Vector3.Distance( t.position, camTf.position ) > minDist + size * b  )
 						t.gameObject.SetActive( false );
 					else 
 						t.gameObject.SetActive( true ); 

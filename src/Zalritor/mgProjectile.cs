@@ -92,8 +92,11 @@ namespace Zalritor
 
 		void removeFX()
 		{
-			blueFX.GetComponent<TrailRenderer>().enabled = false;
-			redFX.GetComponent<TrailRenderer>().enabled = false;
+			if (blueFX)
+			{
+				blueFX.GetComponent<TrailRenderer>().enabled = false;
+				redFX.GetComponent<TrailRenderer>().enabled = false;
+			}
 			Invoke("doRemoveFX", delayRemoveFX);
 		}
 		void doRemoveFX()
@@ -127,7 +130,7 @@ namespace Zalritor
 				speed = Mathf.RoundToInt(speed * pentity.botBrain.bulletVelocityCoef);
 			}
 
-			if (player.isClient)
+			if (player.isClient && blueFX)
 			{
 				if ((player.isClient && Game.s.fpsAvg < 50) || (!player.isClient && Game.s.fpsAvg < 60))
 				{
@@ -593,6 +596,7 @@ namespace Zalritor
 			{
 				removeFX();
 				impact(showTeamColorBlastOnHit);
+				return;
 			}
 			
 			

@@ -396,7 +396,7 @@ public class phpLogin : MonoBehaviour
 							// dashes, so "ab" becomes "-ab-".
 							if (trimmedNicname.Length < 3)
 							{
-								trimmedNicname = "-" + assignNickname + "-";
+								trimmedNicname = "-" + trimmedNicname + "-";
 							}
 							formNickname = trimmedNicname;
 							PlayerPrefs.SetString("nickname", trimmedNicname);
@@ -557,6 +557,7 @@ public class phpLogin : MonoBehaviour
 					logged = true;
 					isGuest = false;
 					Game.login = formLogin;
+					www.Dispose();
 				}
 				updateXPstats();
 				StartCoroutine(savePlayerCountryCode());
@@ -747,13 +748,14 @@ public class phpLogin : MonoBehaviour
 		if (mgExtensions.hasError(www))
 		{
 			print(www.error);
+			www.Dispose();
 		}
 		else
 		{
 			string rankTxt = mgExtensions.text(www);
+			www.Dispose();
 			// A reply that is not an integer throws here and ends the coroutine.
 			rank = int.Parse (rankTxt);
-			www.Dispose();
 
 			curRank = rank;
 			Game.curRank = curRank;
@@ -925,6 +927,7 @@ public class phpLogin : MonoBehaviour
 		if (mgExtensions.hasError(www)) {
 			print ("countryCode DB ERROR:" + www.error + ":" + mgExtensions.text(www));
 		}
+		www.Dispose();
 	}
 
 }

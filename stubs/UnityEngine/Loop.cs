@@ -155,9 +155,9 @@ namespace UnityEngine
 				if (go.activeInHierarchy) go.becameInactive();
 				// Destroyed counts as inactive, so its children and components get no second OnDisable.
 				go.destroyed = true;
-				foreach (var t in go.transform.children.ToArray()) destroy(t.gameObject);
+				foreach (var t in go.tf.children.ToArray()) destroy(t.gameObject);
 				foreach (var c in go.components.ToArray()) destroy(c);
-				go.transform._parent?.children.Remove(go.transform);
+				go.tf._parent?.children.Remove(go.tf);
 				GameObject.all.Remove(go);
 			}
 			else if (obj is Component c && !(c is Transform))
@@ -307,8 +307,8 @@ namespace UnityEngine
 	public class AsyncOperation : YieldInstruction
 	{
 		internal System.Threading.Tasks.Task task;
-		/// <summary>A frame that waits on a request gives it up to a frame's length to finish.</summary>
-		internal bool wait() => task.Wait(TimeSpan.FromSeconds(Time.deltaTime));
+		/// <summary>A frame that waits on a request lets it finish (up to 10 real seconds), so a reply's real latency takes no game time.</summary>
+		internal bool wait() => task.Wait(TimeSpan.FromSeconds(10));
 	}
 }
 
@@ -335,7 +335,7 @@ namespace UnityEngine.SceneManagement
 			var name = pending;
 			pending = null;
 			foreach (var g in GameObject.all.ToArray())
-				if (!g.transform._parent && !g.keep && !g.asset) Loop.destroy(g);
+				if (!g.tf._parent && !g.keep && !g.asset) Loop.destroy(g);
 			Time.timeSinceLevelLoad = 0;
 			sceneLoaded?.Invoke(new Scene { name = name }, LoadSceneMode.Single);
 		}

@@ -112,14 +112,16 @@ namespace UnityEngine
 		internal bool _active = true, keep, asset;
 		public string tag = "Untagged";
 		public int layer;
-		public Transform transform { get; private set; }
+		internal Transform tf;
+		/// <summary>As in Unity, a destroyed object's transform can't be read once its OnDestroy messages are over.</summary>
+		public Transform transform => destroyed && !all.Contains(this) ? throw new NullReferenceException(name + " was destroyed") : tf;
 
 		public GameObject(string name = "New Game Object", params Type[] components)
 		{
 			this.name = name;
-			transform = components.Contains(typeof(RectTransform)) ? new RectTransform() : new Transform();
-			transform.go = this;
-			this.components.Add(transform);
+			tf = components.Contains(typeof(RectTransform)) ? new RectTransform() : new Transform();
+			tf.go = this;
+			this.components.Add(tf);
 			all.Add(this);
 			foreach (var t in components) if (!typeof(Transform).IsAssignableFrom(t)) AddComponent(t);
 		}
@@ -189,7 +191,7 @@ namespace UnityEngine
 			return c;
 		}
 
-		internal void setTransform(Transform t) { components[0] = transform = t; }
+		internal void setTransform(Transform t) { components[0] = tf = t; }
 
 		// Unity's serializer gives a null public or [SerializeField] field of these types an empty value.
 		static void serializerDefaults(Component c)

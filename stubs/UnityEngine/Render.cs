@@ -99,11 +99,12 @@ namespace UnityEngine
 
 		internal override void cloned() { base.cloned(); instanced = false; }
 
-		/// <summary>The world box of the mesh, or of a unit cube when there is none.</summary>
+		/// <summary>The world box of the mesh, or of a unit cube when there is none; empty, as in Unity, while the object is inactive.</summary>
 		public Bounds bounds
 		{
 			get
 			{
+				if (!gameObject.activeInHierarchy) return default;
 				var mf = GetComponent<MeshFilter>();
 				var b = mf && mf.sharedMesh != null && mf.sharedMesh.vertices.Length > 0 ? mf.sharedMesh.bounds : new Bounds(Vector3.zero, Vector3.one);
 				var m = transform.localToWorldMatrix;

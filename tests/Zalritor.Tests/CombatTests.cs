@@ -26,6 +26,11 @@ namespace Zalritor.Tests
 			Input.SetMouseButton(0, true);
 			Assert.True(Loop.RunUntil(() => { Input.mousePosition = Camera.main.WorldToScreenPoint(bot.tf.position); return bot.curEntity.health < 100; }, 8));
 			Assert.True(int.Parse(CanvasGame.s.ammoTxt.text) < 10);
+			client.drivingCar.isTank = true;
+			var gun = client.GetComponentInChildren<mgGun>();
+			Input.mousePosition = Camera.main.WorldToScreenPoint(client.tf.position - client.tf.right * 50);
+			Loop.Run(0.5f);
+			Assert.True(Vector3.Angle(gun.transform.forward, gun.aimPos - gun.transform.position) < 5);
 		}
 
 		[Fact]
@@ -148,6 +153,8 @@ namespace Zalritor.Tests
 			map(0);
 			Loop.Frame();
 			Game.s.worldHasWater = true;
+			var bullet = GameData.s.settings.carPrefabs[0].GetComponentInChildren<WeaponLauncher>(true).projectilePrefab.GetComponent<mgProjectile>();
+			bullet.blueFX = bullet.redFX = null;
 			var s = shot(client, Vector3.up, Quaternion.Euler(90, 0, 0));
 			s.fx_splash = Scenes.prefab("Splash");
 			Loop.Frame();

@@ -177,11 +177,14 @@ namespace Zalritor.Tests
 		[Fact]
 		public void The_HUD_shows_the_version_layout_fps_fullscreen_button_and_the_clock_to_the_end_of_the_round()
 		{
+			Screen.fullScreen = true;
 			map(0);
 			GameManager.s.roundSecs = 60;
 			CanvasGame.s.txtFlagsRed.transform.position = new Vector3(10, 0, 0);
 			Loop.Frame();
 			var hud = CanvasGame.s;
+			Assert.False(hud.bFullscreen.gameObject.activeSelf);
+			Screen.fullScreen = false;
 			Assert.Equal("v1.0", hud.tVersion.text);
 			Assert.Equal(new Vector3(10, 0, 0), hud.txtKillsRed.transform.position);
 			Assert.False(hud.txtFlagsRed.gameObject.activeSelf);

@@ -115,6 +115,10 @@ namespace Zalritor.Tests
 			Loop.Run(0.3f);
 			Assert.Same(far, EnemyFinder.closestEnemy);
 			Assert.Contains("NEW Closest Enemy = far (UnityEngine.GameObject)", Loop.log);
+			Object.Destroy(far);
+			cam.transform.position = Vector3.zero;
+			Loop.Run(0.3f);
+			Assert.Same(close, EnemyFinder.closestEnemy);
 		}
 
 		[Fact]
@@ -523,14 +527,17 @@ namespace Zalritor.Tests
 			add<Game>();
 			var cam = mainCamera();
 			var lod = add<mgLOD>();
+			lod.gameObject.AddComponent<MeshRenderer>();
+			lod.transform.position = new Vector3(0, 0, 200);
 			var model = add<MeshRenderer>("model");
 			model.transform.SetParent(lod.transform);
-			model.transform.position = new Vector3(0, 0, 100);
+			model.transform.position = new Vector3(0, 0, 200);
+			model.transform.localScale = Vector3.one * 10;
 			Loop.Frame();
 			Assert.False(model.gameObject.activeSelf);
-			cam.transform.position = new Vector3(0, 0, 80);
+			cam.transform.position = new Vector3(0, 0, 140);
 			Loop.Run(0.4f);
-			Assert.True(model.gameObject.activeSelf);
+			Assert.True(model.gameObject.activeSelf && lod.gameObject.activeSelf);
 		}
 
 		[Fact]

@@ -96,6 +96,11 @@ namespace Zalritor.Tests
 			Assert.Equal(Vector3.right, ball.rb.velocity);
 			Loop.Frame();
 			Assert.True(ball.rb.position.z > 0.5f);
+			var remote = BotManager.s.spawnBot(1, "red");
+			remote.isBot = false;
+			GameManager.s.setMyRoomProp("SoccarBallToucher", remote.photonID);
+			Loop.Run(0.3f);
+			Assert.Same(remote, ball.lastTouchedBy);
 		}
 
 		[Fact]
