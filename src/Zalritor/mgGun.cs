@@ -533,7 +533,7 @@ namespace Zalritor
 
 				/* Плавный поворот туда */
 				tf.rotation = Quaternion.Slerp(tf.rotation, targetRotation, 
-					speedRot * Time.fixedDeltaTime);
+					speedRot * Time.deltaTime);
 
 				tf.localEulerAngles = new Vector3(tf.localEulerAngles.x, tf.localEulerAngles.y, 0);
 				
