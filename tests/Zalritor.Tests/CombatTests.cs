@@ -9,10 +9,12 @@ namespace Zalritor.Tests
 	{
 		static string info => CanvasGame.s.tInfoCenter.text;
 
+		/// <summary>The bullet prefab the cars' guns fire.</summary>
+		static mgProjectile bullet => GameData.s.settings.carPrefabs[0].GetComponentInChildren<WeaponLauncher>(true).projectilePrefab.GetComponent<mgProjectile>();
+
 		static mgProjectile shot(Player from, Vector3 position, Quaternion rotation)
 		{
-			var prefab = GameData.s.settings.carPrefabs[0].GetComponentInChildren<WeaponLauncher>(true).projectilePrefab;
-			var p = Object.Instantiate(prefab, position, rotation).GetComponent<mgProjectile>();
+			var p = Object.Instantiate(bullet.gameObject, position, rotation).GetComponent<mgProjectile>();
 			p.fire(from, p.gameObject);
 			return p;
 		}
@@ -153,7 +155,6 @@ namespace Zalritor.Tests
 			map(0);
 			Loop.Frame();
 			Game.s.worldHasWater = true;
-			var bullet = GameData.s.settings.carPrefabs[0].GetComponentInChildren<WeaponLauncher>(true).projectilePrefab.GetComponent<mgProjectile>();
 			bullet.blueFX = bullet.redFX = null;
 			var s = shot(client, Vector3.up, Quaternion.Euler(90, 0, 0));
 			s.fx_splash = Scenes.prefab("Splash");
