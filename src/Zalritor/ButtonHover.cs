@@ -33,11 +33,9 @@ namespace Zalritor {
 		}//OnPointerEnter
 		
 		public void OnPointerExit(PointerEventData eventData) {
-			if ( btn.IsInteractable() ) {		
-				isHovering = false;
-				setCursorHover(false);
-				if ( txt) txt.color = txtClr;
-			}
+			isHovering = false;
+			setCursorHover(false);
+			if ( txt) txt.color = txtClr;
 		}//OnPointerExit
 		
 		/// <summary>
