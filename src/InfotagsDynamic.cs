@@ -48,10 +48,10 @@ public class InfotagsDynamic : MonoBehaviour {
 		
 		GameObject go;
 		if ( _teamName == "red") {
-			go = Instantiate(playerInfoTxtObjRed) as GameObject;
+			go = Instantiate(playerInfoTxtObjRed);
 		}//red
 		else {
-			go = Instantiate(playerInfoTxtObjBlue) as GameObject;
+			go = Instantiate(playerInfoTxtObjBlue);
 		}//blue
 		
 		Text t = go.GetComponent<Text>();

@@ -6,7 +6,7 @@ public class InstaFab : MonoBehaviour
 
     void Awake()
     {
-        GameObject newGO = GameObject.Instantiate( _prefab ) as GameObject;
+        GameObject newGO = GameObject.Instantiate( _prefab );
         // Parent first, then reset, so the instance sits on this object's pivot at unit local
         // scale.
         newGO.transform.parent = transform;

@@ -37,8 +37,8 @@ class btn_garage_Go : MonoBehaviour {
 		if ( btn_garage_Arrow2.curChoiceLocked ) {
 			GetComponent<Renderer>().material.mainTexture = btnTextureLocked;
 			// Car numbers are 1-based, so the requirement arrays are indexed with curChosenNum-1.
-			if ( btn_garage_Arrow2.curChoiceLockedRank ) msg = "Locked Until Rank " + GameData.s.settings.reqRankCars[btn_garage_Arrow2.curChosenNum-1]+"";
-			else msg = "Locked Until Level " + GameData.s.settings.reqLevelCars[btn_garage_Arrow2.curChosenNum-1]+"";
+			if ( btn_garage_Arrow2.curChoiceLockedRank ) msg = "Locked Until Rank " + GameData.s.settings.reqRankCars[btn_garage_Arrow2.curChosenNum-1];
+			else msg = "Locked Until Level " + GameData.s.settings.reqLevelCars[btn_garage_Arrow2.curChosenNum-1];
 			// A level requirement of 999999 overrides the rank or level text with "Coming Soon!".
 			if ( GameData.s.settings.reqLevelCars[btn_garage_Arrow2.curChosenNum-1] == 999999 ) msg = "Coming Soon!";
 		}

@@ -119,7 +119,7 @@ namespace Zalritor {
                     // When the aim point is less than 0.4 units ahead of the fire point, the
                     // bullet spawns 0.4 units behind it.
                     if (aimDir.z < .4f) pos -= gun.firePoint.forward * .4f;
-                    var bullet = Instantiate(projectilePrefab, pos, Quaternion.identity) as GameObject;
+                    var bullet = Instantiate(projectilePrefab, pos, Quaternion.identity);
                     //set damage
                     var tmp = bullet.GetComponent<mgProjectile>();
                     if (gun.curArmControllerScript) {
@@ -150,12 +150,12 @@ namespace Zalritor {
                     // Ejects up and to the right. The shell inherits the gun's velocity, then gets
                     // a push with some random spread.
                     var n = tf.up + tf.right;
-                    GameObject shellClone = (GameObject)Instantiate(shellObj, tf.position+n, UnityEngine.Random.rotation);
+                    GameObject shellClone = Instantiate(shellObj, tf.position+n, UnityEngine.Random.rotation);
                     shellClone.transform.localScale = new Vector3(shellScale, shellScale, shellScale);
                     var shellCloneRb = shellClone.GetComponent<Rigidbody>();
                     shellCloneRb.velocity = gun.rb.velocity;
                     shellCloneRb.AddForce((n * 2 + Game.getRndVector(1f)) * ShellOutForce);
-                    Destroy(shellClone.gameObject, ShellLifeTime);
+                    Destroy(shellClone, ShellLifeTime);
                 }
                 //play shoot
                 if (gunSounds.Length > 0 && asrc)

@@ -551,7 +551,7 @@ namespace Zalritor
 			if (hasHit || !alive) return;
 			if (pentity == null)
 			{
-				print($"DESTROY");
+				print("DESTROY");
 				Destroy(gameObject);
 				return;
 			}
@@ -590,7 +590,7 @@ namespace Zalritor
 
 				}
 
-				if (hitWater) { splash(); return; };
+				if (hitWater) { splash(); return; }
 			}
 			if (explodeDistThresh > 0 && checkArea())
 			{
@@ -623,7 +623,7 @@ namespace Zalritor
 				{
 					// RaycastAll returns hits in no set order, so they are sorted to handle the
 					// nearest surface first.
-					RaycastHit[] hits = Physics.RaycastAll(prevRayEndPoint, rayStep.normalized, dist, (int)GameData.s.settings.bulletLayerMask).OrderBy(h => h.distance).ToArray(); ;
+					RaycastHit[] hits = Physics.RaycastAll(prevRayEndPoint, rayStep.normalized, dist, GameData.s.settings.bulletLayerMask).OrderBy(h => h.distance).ToArray();
 
 					foreach (RaycastHit h in hits)
 					{

@@ -158,7 +158,7 @@ public class phpLogin : MonoBehaviour
 		}
 		else
 		{
-			string data = (string)mgExtensions.text(www);
+			string data = mgExtensions.text(www);
 			// The reply is expected as "appId~region"; anything with fewer than two fields is
 			// treated as malformed.
 			string[] elems = data.Split('~');
@@ -369,7 +369,7 @@ public class phpLogin : MonoBehaviour
 					LoginPanel.s.inputLogin.text = Regex.Replace(formLogin, @"[^a-zA-Z0-9 ]", string.Empty);
 
 					formPassword = LoginPanel.s.inputPass.text;
-					LoginPanel.s.inputPass.text = Regex.Replace(formPassword, @"[^a-zA-Z0-9 ]", string.Empty); ;
+					LoginPanel.s.inputPass.text = Regex.Replace(formPassword, @"[^a-zA-Z0-9 ]", string.Empty);
 					break;
 				
 				case "newAccount":
@@ -563,7 +563,7 @@ public class phpLogin : MonoBehaviour
 				StartCoroutine(savePlayerCountryCode());
 				mgChat.s.startAddLobbyPlayer();
 
-				if ((bool)splashUI) {
+				if (splashUI) {
 					splashUI.updateUI();
 					splashUI.showLobby();
 				}
@@ -760,7 +760,7 @@ public class phpLogin : MonoBehaviour
 			curRank = rank;
 			Game.curRank = curRank;
 
-			if ((bool)splashUI) {
+			if (splashUI) {
 				splashUI.updateUI();
 			}
 		}
@@ -839,7 +839,7 @@ public class phpLogin : MonoBehaviour
 			g.client.assignLevel(xp);
 		}
 
-		if ((bool)splashUI)
+		if (splashUI)
 		{
 			splashUI.updateUI();
 		}
