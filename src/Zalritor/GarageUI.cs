@@ -91,7 +91,7 @@ namespace Zalritor {
 				upgrades[i-1] = PlayerPrefs.GetInt(key);
 			}
 			
-			string key2 = phpLogin.formLogin+"."+Game.chosenCarNum+"."+index;
+			string changedKey = phpLogin.formLogin+"."+Game.chosenCarNum+"."+index;
 			int upValue = upgrades[index-1];
 			int curCost = Game.costForUpgrade(upValue);
 			int costLastUpgrade = 0;
@@ -102,7 +102,7 @@ namespace Zalritor {
 			//--minus
 			if ( upValue > 0 ) {
 				if ( isMinusBtn ) {
-					PlayerPrefs.SetInt(key2,upValue-1);
+					PlayerPrefs.SetInt(changedKey,upValue-1);
 					phpLogin.curMotorBucks += costLastUpgrade;
 					AudioSource.PlayClipAtPoint(upgradeSnd, Camera.main.transform.position);
 				}
@@ -111,7 +111,7 @@ namespace Zalritor {
 			//--plus
 			if ( phpLogin.curMotorBucks >= curCost && upValue < Game.maxUpgradeLevelPerStat ) {
 				if ( isPlusBtn ) {
-					PlayerPrefs.SetInt(key2,upValue+1);
+					PlayerPrefs.SetInt(changedKey,upValue+1);
 					phpLogin.curMotorBucks -= curCost;
 					AudioSource.PlayClipAtPoint(upgradeSnd, Camera.main.transform.position);
 				}

@@ -34,9 +34,9 @@ namespace Zalritor {
 				playerInfoTxtsRed[i] = panelRedTeam.GetChild(i).GetComponent<Text>();
 				playerInfoTxtsRed[i].text = string.Empty;
 				if ( Game.arenaMode == ArenaMode.CaptureTheFlag ) {
-					GameObject k = Instantiate(CanvasGame.s.flagIconBluePrefab);
-					k.transform.SetParent(playerInfoTxtsRed[i].transform, false);
-					k.SetActive(false);
+					GameObject flagIcon = Instantiate(CanvasGame.s.flagIconBluePrefab);
+					flagIcon.transform.SetParent(playerInfoTxtsRed[i].transform, false);
+					flagIcon.SetActive(false);
 				}
 			}
 			
@@ -45,9 +45,9 @@ namespace Zalritor {
 				playerInfoTxtsBlue[i] = panelBlueTeam.GetChild(i).GetComponent<Text>();
 				playerInfoTxtsBlue[i].text = string.Empty;
 				if ( Game.arenaMode == ArenaMode.CaptureTheFlag ) {
-					GameObject k = Instantiate(CanvasGame.s.flagIconRedPrefab);
-					k.transform.SetParent(playerInfoTxtsBlue[i].transform, false);
-					k.SetActive(false);
+					GameObject flagIcon = Instantiate(CanvasGame.s.flagIconRedPrefab);
+					flagIcon.transform.SetParent(playerInfoTxtsBlue[i].transform, false);
+					flagIcon.SetActive(false);
 				}
 			}
 			
@@ -126,11 +126,11 @@ namespace Zalritor {
 								if ( t.showFlag ) flag.SetActive(true);
 							}
 							playerInfoTxtsRed[cInfoTxtRed-1].text = t.nickname;
-							Color tmpclr1 = GameData.s.settings.colorTeamRed;
+							Color teamColor = GameData.s.settings.colorTeamRed;
 							// The local client's name uses the team colour with every component
 							// doubled, alpha included; for example, 0.4 becomes 0.8.
-							if ( t.isClient ) playerInfoTxtsRed[cInfoTxtRed-1].color = tmpclr1*2;
-							else playerInfoTxtsRed[cInfoTxtRed-1].color = tmpclr1;
+							if ( t.isClient ) playerInfoTxtsRed[cInfoTxtRed-1].color = teamColor*2;
+							else playerInfoTxtsRed[cInfoTxtRed-1].color = teamColor;
 						}//fits on canvas
 					}//red
 					else {
@@ -143,9 +143,9 @@ namespace Zalritor {
 								if ( t.showFlag ) flag.SetActive(true);
 							}
 							playerInfoTxtsBlue[cInfoTxtBlue-1].text = t.nickname;
-							Color tmpclr1 = GameData.s.settings.colorTeamBlue;
-							if ( t.isClient ) playerInfoTxtsBlue[cInfoTxtBlue-1].color = tmpclr1*2;
-							else playerInfoTxtsBlue[cInfoTxtBlue-1].color = tmpclr1;
+							Color teamColor = GameData.s.settings.colorTeamBlue;
+							if ( t.isClient ) playerInfoTxtsBlue[cInfoTxtBlue-1].color = teamColor*2;
+							else playerInfoTxtsBlue[cInfoTxtBlue-1].color = teamColor;
 						}//fits on canvas
 					}//else - blue
 				}//if still in list

@@ -171,20 +171,20 @@ public class SoccarBall : MonoBehaviour {
 			predictBall(5f);
 		}
 
-		var rb = collision.rigidbody;
-		var force = collision.relativeVelocity;
+		var otherRb = collision.rigidbody;
+		var impactVel = collision.relativeVelocity;
 		// Relative speed 50 gives volume 0.5. Speeds under 20 make no sound, and 100 or more
 		// clamps to 1.
-		var volume = Mathf.Clamp01(force.magnitude/100f);
+		var volume = Mathf.Clamp01(impactVel.magnitude/100f);
 		if (volume >= 0.2) {
 			//0 to n-1
 			var n = Mathf.RoundToInt((bounceSounds.Length-1) * volume);
 			asrc.PlayOneShot(bounceSounds[n], volume);
 		}
 		Player player = null;
-		if (rb) {
-			player = rb.GetComponent<PlayerEntity>().player;
-			//rb is not null and is a vehicle
+		if (otherRb) {
+			player = otherRb.GetComponent<PlayerEntity>().player;
+			//otherRb is not null and is a vehicle
 			if (player.isClient) {
 				lastTouchedBy = player;
 				reportClientTouch();
@@ -249,13 +249,12 @@ public class SoccarBall : MonoBehaviour {
 		int steps = Mathf.RoundToInt(projectTime / stepSize);
 		var pos = rb.position;
 		var lastPos = pos;
-		var vol = rb.velocity;
+		var vel = rb.velocity;
 		var drag = rb.drag;
-		var time = 0f;
 		for (int s = 0; s < steps; s++) {
-			vol += Physics.gravity * stepSize;
-			vol *= 1f - (stepSize * drag);
-			pos += vol * stepSize;
+			vel += Physics.gravity * stepSize;
+			vel *= 1f - (stepSize * drag);
+			pos += vel * stepSize;
 			if (pos.y < col.radius) {
 				pos = pos.newY(col.radius);
 			}
@@ -265,11 +264,10 @@ public class SoccarBall : MonoBehaviour {
 			// returned value is the step's end position, not the hit point.
 			if (Physics.SphereCast(new Ray(lastPos, (pos - lastPos).normalized), col.radius,
 				out rayHit, moveMag, 1 << LayerMask.NameToLayer("Ground") | 1 << LayerMask.NameToLayer("Default"))) {
-				vol = Vector3.Reflect (vol, rayHit.normal);
+				vel = Vector3.Reflect (vel, rayHit.normal);
 				futureBouncePos = rayHit.point;
 				break;
 			}
-			time += stepSize;
 			lastPos = pos;
 		}
 		return pos;

@@ -108,10 +108,10 @@ namespace Zalritor {
 
                 //muzzle flash
                 if (Muzzle) {
-                    GameObject z = Instantiate(Muzzle, gun.firePoint.position, transform.rotation);
-                    z.transform.parent = gun.firePoint;
-                    z.transform.LookAt(gun.aimPos);
-                    Destroy(z, MuzzleLifeTime);
+                    GameObject muzzleFlash = Instantiate(Muzzle, gun.firePoint.position, transform.rotation);
+                    muzzleFlash.transform.parent = gun.firePoint;
+                    muzzleFlash.transform.LookAt(gun.aimPos);
+                    Destroy(muzzleFlash, MuzzleLifeTime);
                 }
 
                 if (projectilePrefab) {
@@ -121,26 +121,26 @@ namespace Zalritor {
                     if (aimDir.z < .4f) pos -= gun.firePoint.forward * .4f;
                     var bullet = Instantiate(projectilePrefab, pos, Quaternion.identity);
                     //set damage
-                    var tmp = bullet.GetComponent<mgProjectile>();
+                    var projectile = bullet.GetComponent<mgProjectile>();
                     if (gun.curArmControllerScript) {
-                        tmp.speed = gun.curArmControllerScript.ShootSettings.bulletVelocity;
-                        tmp.damage = gun.curArmControllerScript.ShootSettings.damage;
+                        projectile.speed = gun.curArmControllerScript.ShootSettings.bulletVelocity;
+                        projectile.damage = gun.curArmControllerScript.ShootSettings.damage;
                     }
                     //is ours
-                    if (gun.player == g.client || gun.player.isBot) tmp.doDamage = true;
+                    if (gun.player == g.client || gun.player.isBot) projectile.doDamage = true;
                     if (!dir.HasValue) dir = Vector3.zero;
                     bullet.transform.LookAt(bullet.transform.position + dir.Value, Vector3.up);
                     //fire
-                    tmp.fire(gun.player, bullet, raycastFromCamera && gun.player.isClient);
+                    projectile.fire(gun.player, bullet, raycastFromCamera && gun.player.isClient);
 
                     //car recoil
                     if (gun.player.isInCar) gun.player.drivingCar.rb.AddForce(-bullet.transform.forward * recoilForceMag, ForceMode.Impulse);
 
-                    if (tmp.rb != null) {
+                    if (projectile.rb != null) {
                         //ignore entity
-                        var c = tmp.rb.GetComponent<Collider>();
+                        var c = projectile.rb.GetComponent<Collider>();
                         // Stops the bullet from hitting the shooter's own enabled colliders.
-                        foreach (var item in tmp.player.curEntity.colliders) {
+                        foreach (var item in projectile.player.curEntity.colliders) {
                             if (item.enabled) Physics.IgnoreCollision(c, item);
                         }
                     }
@@ -149,12 +149,12 @@ namespace Zalritor {
                 if (shellObj && distCamera < 60f) {
                     // Ejects up and to the right. The shell inherits the gun's velocity, then gets
                     // a push with some random spread.
-                    var n = tf.up + tf.right;
-                    GameObject shellClone = Instantiate(shellObj, tf.position+n, UnityEngine.Random.rotation);
+                    var ejectDir = tf.up + tf.right;
+                    GameObject shellClone = Instantiate(shellObj, tf.position+ejectDir, UnityEngine.Random.rotation);
                     shellClone.transform.localScale = new Vector3(shellScale, shellScale, shellScale);
                     var shellCloneRb = shellClone.GetComponent<Rigidbody>();
                     shellCloneRb.velocity = gun.rb.velocity;
-                    shellCloneRb.AddForce((n * 2 + Game.getRndVector(1f)) * ShellOutForce);
+                    shellCloneRb.AddForce((ejectDir * 2 + Game.getRndVector(1f)) * ShellOutForce);
                     Destroy(shellClone, ShellLifeTime);
                 }
                 //play shoot

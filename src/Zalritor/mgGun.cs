@@ -348,7 +348,7 @@ namespace Zalritor
 								(pentity.botBrain.onlyShootInViewOfClient	&& g.client.tf.InverseTransformPoint(pentity.tf.position).z > 0))
 							{								
 								// проверка что нет препятствий
-								bool hasGround = false;
+								bool hasObstacle = false;
 								// The ray starts 0.8 behind the fire point so cover right at the
 								// muzzle is caught. It aims one unit above the client's origin.
 								Ray checkRay = new Ray(firePoint.position - tf.forward*0.8f, (g.client.tf.position + Vector3.up - firePoint.position).normalized);
@@ -362,13 +362,13 @@ namespace Zalritor
 										// count as obstacles.
 										if (hit.collider.transform.root != g.client.curEntity.tf && hit.collider.transform != pentity.tf)
 										{
-											hasGround = true;
+											hasObstacle = true;
 											break;
 										}
 									}
 								}
 								
-								if (!hasGround)
+								if (!hasObstacle)
 								{
 									isFiring = true;
 								}									

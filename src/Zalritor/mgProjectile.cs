@@ -397,7 +397,7 @@ namespace Zalritor
 
 		private bool doAreaDamage(float dmgArea)
 		{
-			bool returnBool = false;
+			bool didDamage = false;
 
 			// do area damage
 			if (teamEnemies != null)
@@ -432,7 +432,7 @@ namespace Zalritor
 						}
 						else
 						{
-							returnBool = true;
+							didDamage = true;
 							
 							if (p.isInCar)
 							{
@@ -465,7 +465,7 @@ namespace Zalritor
 				}
 			}
 
-			return returnBool;
+			return didDamage;
 		}
 		public void causeDamage(PlayerEntity fromEntity, PlayerEntity damagedEntity, float _dmg, Vector3 relativePos)
 		{
@@ -713,13 +713,13 @@ namespace Zalritor
 										go.transform.parent = h.transform;
 									}
 
-									IHitable iho = h.transform.GetComponent<IHitable>();
-									if (iho != null)
+									IHitable hitable = h.transform.GetComponent<IHitable>();
+									if (hitable != null)
 									{
 										// An IHitable target handles the hit itself, so the
 										// generic push is skipped.
 										ignoreImpactForce = true;
-										iho.Hit();
+										hitable.Hit();
 									}
 									break;
 								}
@@ -824,9 +824,6 @@ namespace Zalritor
 										}
 										else if (hitbox)
 										{
-											float adjustedDmg = damage + damage * pentity.damageUpgrade * GameData.s.settings.damageUpgradeInfluence;
-											
-											// The base damage is passed, not adjustedDmg.
 											hitbox.applyDamage(damage, this); // could be more damage due to upgrade settings view
 										}
 									}

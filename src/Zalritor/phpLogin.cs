@@ -391,15 +391,15 @@ public class phpLogin : MonoBehaviour
 							assignNickname = string.Empty;
 						else
 						{
-							string trimmedNicname = assignNickname.Trim();
+							string trimmedNickname = assignNickname.Trim();
 							// Trimmed nicknames shorter than three characters are padded with
 							// dashes, so "ab" becomes "-ab-".
-							if (trimmedNicname.Length < 3)
+							if (trimmedNickname.Length < 3)
 							{
-								trimmedNicname = "-" + trimmedNicname + "-";
+								trimmedNickname = "-" + trimmedNickname + "-";
 							}
-							formNickname = trimmedNicname;
-							PlayerPrefs.SetString("nickname", trimmedNicname);
+							formNickname = trimmedNickname;
+							PlayerPrefs.SetString("nickname", trimmedNickname);
 						}
 					}
 					LoginPanel.s.inputNickname.text = assignNickname;
